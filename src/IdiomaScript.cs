@@ -30,8 +30,8 @@ public class IdiomaScript : MonoBehaviour {
 			colocarTextos.espanol= true;
 			espanol = true;
 		}
-		// The && applies only to the Spanish check. A Catalan device therefore goes back to
-		// English even when testing is off.
+		// | binds tighter than &&, so this reads testing && (Spanish | Catalan): with testing on,
+		// a Spanish or Catalan device goes back to English.
 		if(testing && Application.systemLanguage == SystemLanguage.Spanish | Application.systemLanguage == SystemLanguage.Catalan){
 			PHP.espanol = false;
 			datos.espanol = false;

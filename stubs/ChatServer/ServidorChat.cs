@@ -96,15 +96,16 @@ public class ServidorChat {
 		}
 		Conjunto conjunto = conjuntos [script.Groups [2].Value];
 		int mitad = (conjunto.preguntas.Count + 1) / 2;
-		int[] lote = Enumerable.Range (1, conjunto.preguntas.Count).Where (c => (c <= mitad) == nombre.EndsWith ("CR")).ToArray ();
-		int[] respuestas = Enumerable.Range (1, conjunto.respuestas.Count).Where (c => lote.Contains (conjunto.respuestas [c - 1].codigoPregunta)).ToArray ();
+		Func<int, bool> enLote = c => c > 0 && c <= conjunto.preguntas.Count && (c <= mitad) == nombre.EndsWith ("CR");
 		int codigo;
 		switch (nombre) {
 		case "cargarPreguntasCR":
 		case "cargarPreguntasNR":
+			int[] lote = Enumerable.Range (1, conjunto.preguntas.Count).Where (enLote).ToArray ();
 			return (200, string.Concat (lote.Select (c => c + "*" + conjunto.preguntas [c - 1] + "Ç")), lote.Length + " questions sent");
 		case "cargarRespuestasCR":
 		case "cargarRespuestasNR":
+			int[] respuestas = Enumerable.Range (1, conjunto.respuestas.Count).Where (c => enLote (conjunto.respuestas [c - 1].codigoPregunta)).ToArray ();
 			return (200, string.Concat (respuestas.Select (c => c + "*" + conjunto.respuestas [c - 1].codigoPregunta + "*" + conjunto.respuestas [c - 1].texto + "Ç")), respuestas.Length + " answers sent");
 		case "insertarPreguntas":
 			codigo = conjunto.preguntas.IndexOf (form ["pregunta"]) + 1;

@@ -47,10 +47,13 @@ public class ConectandoPHPScript : MonoBehaviour
 		form.AddField("myform_hash", hash);
 		WWW download = new WWW(highscore_url,form);
 		yield return download;
-		// On error the flag stays false, so the data never finishes loading and the UI waits on
-		// the loading screen.
+		// On error the flag stays false and the load is tried again after a pause, so the loading
+		// screen is left once the server answers.
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
+			yield return new WaitForSeconds (5);
+			cargarPreguntas ();
 		}else{
 			textosOnline.ESdatosPreguntas = download.text;
 			llenoPreguntas = true;
@@ -76,6 +79,9 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
+			yield return new WaitForSeconds (5);
+			cargarRespuestas ();
 		}else{
 			textosOnline.ESdatosRespuestas = download.text;
 			llenoRespuestas = true;
@@ -125,6 +131,7 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
 		}else{
 			download.Dispose();
 		}
@@ -158,14 +165,14 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
 		}else{
 			bool esNum = int.TryParse (download.text, out codigo);
 			if (esNum) {
 				InsertarRespuestas (textoRespuesta, codigo);
 			} else {
-				// A reply that is not a number still posts the answer, with code 0, and logs the
-				// body.
-				InsertarRespuestas (textoRespuesta, 0);
+				// A reply that is not a number is no question code: the answer is not posted, and
+				// the body is logged.
 				Debug.Log (download.text);
 			}
 			download.Dispose();
@@ -192,6 +199,7 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
 		}else{
 			download.Dispose();
 		}
@@ -219,6 +227,9 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
+			yield return new WaitForSeconds (5);
+			cargarPreguntasNR ();
 		}else{
 			textosOnline.ESdatosPreguntasNR = download.text;
 			llenoPreguntasNR = true;
@@ -244,6 +255,9 @@ public class ConectandoPHPScript : MonoBehaviour
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
+			download.Dispose();
+			yield return new WaitForSeconds (5);
+			cargarRespuestasNR ();
 		}else{
 			textosOnline.ESdatosRespuestasNR = download.text;
 			llenoRespuestasNR = true;

@@ -189,13 +189,14 @@ public class TrabajosTests : IClassFixture<Servidor> {
 	}
 
 	[Fact]
-	public void UnaCargaRechazadaDejaLaPantallaDeCarga () {
+	public void UnaCargaRechazadaSeReintentaHastaQueElServidorResponde () {
 		chat.hash = "otro";
+		System.Threading.Tasks.Task.Delay (1000).ContinueWith (t => chat.hash = "FORM_HASH_PLACEHOLDER");
 		try {
 			Escena escena = new Escena (true);
-			Assert.True (escena.colocarTextos.textoCargando.gameObject.activeSelf);
-			Assert.False (escena.colocarTextos.botonesInicio.gameObject.activeSelf);
 			Assert.Contains ("Error downloading: 403", salida.ToString ());
+			Assert.True (escena.colocarTextos.botonesInicio.gameObject.activeSelf);
+			Assert.Contains ("what color are you", escena.datos.preguntasNRRpta);
 		} finally {
 			chat.hash = "FORM_HASH_PLACEHOLDER";
 		}

@@ -8,7 +8,7 @@ using System.Collections;
 public class ConectandoPHPScript : MonoBehaviour 
 {
 	public TextosScript textosOnline;
-	private string highscore_url = "http://chatserver.example/SIM/SIMENcargarPreguntas.php";
+	private string carga_url = "http://chatserver.example/SIM/SIMENcargarPreguntas.php";
 	private string hash = "FORM_HASH_PLACEHOLDER";
 	public bool conectadoAInternet;
 	public bool testing;
@@ -32,20 +32,20 @@ public class ConectandoPHPScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The URL is rebuilt on every call because highscore_url is shared by all the load coroutines.
+	/// The URL is rebuilt on every call because carga_url is shared by all the load coroutines.
 	/// testing overrides the language.
 	/// </summary>
 	IEnumerator cargarPregunta(){
-		highscore_url = "http://chatserver.example/SIM/SIMENcargarPreguntasCR.php";
+		carga_url = "http://chatserver.example/SIM/SIMENcargarPreguntasCR.php";
 		if (espanol) {
-			highscore_url = "http://chatserver.example/SIM/SIMEScargarPreguntasCR.php";
+			carga_url = "http://chatserver.example/SIM/SIMEScargarPreguntasCR.php";
 		}
 		if (testing) {
-			highscore_url = "http://chatserver.example/SIM/ZTESTSIMcargarPreguntasCR.php";
+			carga_url = "http://chatserver.example/SIM/ZTESTSIMcargarPreguntasCR.php";
 		}
 		WWWForm form = new WWWForm();
 		form.AddField("myform_hash", hash);
-		WWW download = new WWW(highscore_url,form);
+		WWW download = new WWW(carga_url,form);
 		yield return download;
 		// On error the flag stays false and the load is tried again after a pause, so the loading
 		// screen is left once the server answers.
@@ -66,16 +66,16 @@ public class ConectandoPHPScript : MonoBehaviour
 	}
 
 	IEnumerator cargarRespuesta(){
-		highscore_url = "http://chatserver.example/SIM/SIMENcargarRespuestasCR.php";
+		carga_url = "http://chatserver.example/SIM/SIMENcargarRespuestasCR.php";
 		if (espanol) {
-			highscore_url = "http://chatserver.example/SIM/SIMEScargarRespuestasCR.php";
+			carga_url = "http://chatserver.example/SIM/SIMEScargarRespuestasCR.php";
 		}
 		if (testing) {
-			highscore_url = "http://chatserver.example/SIM/ZTESTSIMcargarRespuestasCR.php";
+			carga_url = "http://chatserver.example/SIM/ZTESTSIMcargarRespuestasCR.php";
 		}
 		WWWForm form = new WWWForm();
 		form.AddField("myform_hash", hash);
-		WWW download = new WWW(highscore_url,form);
+		WWW download = new WWW(carga_url,form);
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
@@ -214,16 +214,16 @@ public class ConectandoPHPScript : MonoBehaviour
 	}
 
 	IEnumerator cargarPreguntaNR(){
-		highscore_url = "http://chatserver.example/SIM/SIMENcargarPreguntasNR.php";
+		carga_url = "http://chatserver.example/SIM/SIMENcargarPreguntasNR.php";
 		if (espanol) {
-			highscore_url = "http://chatserver.example/SIM/SIMEScargarPreguntasNR.php";
+			carga_url = "http://chatserver.example/SIM/SIMEScargarPreguntasNR.php";
 		}
 		if (testing) {
-			highscore_url = "http://chatserver.example/SIM/ZTESTSIMcargarPreguntasNR.php";
+			carga_url = "http://chatserver.example/SIM/ZTESTSIMcargarPreguntasNR.php";
 		}
 		WWWForm form = new WWWForm();
 		form.AddField("myform_hash", hash);
-		WWW download = new WWW(highscore_url,form);
+		WWW download = new WWW(carga_url,form);
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);
@@ -242,16 +242,16 @@ public class ConectandoPHPScript : MonoBehaviour
 	}
 
 	IEnumerator cargarRespuestaNR(){
-		highscore_url = "http://chatserver.example/SIM/SIMENcargarRespuestasNR.php";
+		carga_url = "http://chatserver.example/SIM/SIMENcargarRespuestasNR.php";
 		if (espanol) {
-			highscore_url = "http://chatserver.example/SIM/SIMEScargarRespuestasNR.php";
+			carga_url = "http://chatserver.example/SIM/SIMEScargarRespuestasNR.php";
 		}
 		if (testing) {
-			highscore_url = "http://chatserver.example/SIM/ZTESTSIMcargarRespuestasNR.php";
+			carga_url = "http://chatserver.example/SIM/ZTESTSIMcargarRespuestasNR.php";
 		}
 		WWWForm form = new WWWForm();
 		form.AddField("myform_hash", hash);
-		WWW download = new WWW(highscore_url,form);
+		WWW download = new WWW(carga_url,form);
 		yield return download;
 		if(!string.IsNullOrEmpty(download.error)){
 			print( "Error downloading: " + download.error);

@@ -26,11 +26,11 @@ public class DatosNoRepetidosScript : ThreadedJob {
 		int i = 0;
 		// Records end with Ç and fields are split by *, so the trailing empty piece after the last
 		// Ç is skipped with Length - 1.
-		string[] nrP = php.textosOnline.ESdatosPreguntasNR.Split (new string[]{ "Ç" }, System.StringSplitOptions.None);
-		preguntasNRPreg = new int[nrP.Length - 1];
-		preguntasNRRpta = new string[nrP.Length - 1];
-		for (i = 0; i < nrP.Length - 1; i++) {
-			string[] divStr = nrP [i].Split (new string[]{ "*" }, System.StringSplitOptions.None);
+		string[] preguntasStr = php.textosOnline.ESdatosPreguntasNR.Split (new string[]{ "Ç" }, System.StringSplitOptions.None);
+		preguntasNRPreg = new int[preguntasStr.Length - 1];
+		preguntasNRRpta = new string[preguntasStr.Length - 1];
+		for (i = 0; i < preguntasStr.Length - 1; i++) {
+			string[] divStr = preguntasStr [i].Split (new string[]{ "*" }, System.StringSplitOptions.None);
 			preguntasNRPreg [i] = int.Parse (divStr [0]);
 			preguntasNRRpta [i] = divStr [1];
 		}

@@ -81,18 +81,18 @@ public class DatosScript : MonoBehaviour {
 		int i = 0;
 		// Question records are code*text, separated by Ç. The piece after the last separator is
 		// ignored.
-		string[] respuestasStr = php.textosOnline.ESdatosPreguntas.Split (new string[]{ "Ç" }, StringSplitOptions.None);
-		preguntas = new PreguntasScript[respuestasStr.Length - 1];
-		for (i = 0; i < respuestasStr.Length - 1; i++) {
-			string[] divStr = respuestasStr [i].Split (new string[]{ "*" }, StringSplitOptions.None);
+		string[] preguntasStr = php.textosOnline.ESdatosPreguntas.Split (new string[]{ "Ç" }, StringSplitOptions.None);
+		preguntas = new PreguntasScript[preguntasStr.Length - 1];
+		for (i = 0; i < preguntasStr.Length - 1; i++) {
+			string[] divStr = preguntasStr [i].Split (new string[]{ "*" }, StringSplitOptions.None);
 			preguntas [i] = ScriptableObject.CreateInstance("PreguntasScript") as PreguntasScript; 
 			preguntas[i].codigo = int.Parse(divStr[0]);
 			preguntas [i].pregunta = divStr [1];
 		}
-		string[] respuestasStr2 = php.textosOnline.ESdatosRespuestas.Split (new string[]{ "Ç" }, StringSplitOptions.None);
-		RespuestasScript[] arrRespuestasScript = new RespuestasScript[respuestasStr2.Length - 1];
-		for (i = 0; i < respuestasStr2.Length - 1; i++) {
-			string[] divStr = respuestasStr2 [i].Split (new string[]{ "*" }, StringSplitOptions.None);
+		string[] respuestasStr = php.textosOnline.ESdatosRespuestas.Split (new string[]{ "Ç" }, StringSplitOptions.None);
+		RespuestasScript[] arrRespuestasScript = new RespuestasScript[respuestasStr.Length - 1];
+		for (i = 0; i < respuestasStr.Length - 1; i++) {
+			string[] divStr = respuestasStr [i].Split (new string[]{ "*" }, StringSplitOptions.None);
 			arrRespuestasScript [i] = new RespuestasScript (int.Parse(divStr[0]),divStr[2],int.Parse(divStr[1]));
 		}
 		respuestasD = new Dictionary<int, RespuestasScript[]> ();

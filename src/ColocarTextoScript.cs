@@ -82,7 +82,7 @@ public class ColocarTextoScript : MonoBehaviour
 	public void ColocandoTexto (){
 		if (textoEscrito.text != string.Empty) {
 			enviarPregunta.interactable = false;
-			GameObject clone = Instantiate (respuestaUsuario) as GameObject;
+			GameObject clone = Instantiate (respuestaUsuario);
 			clone.transform.SetParent (messageParentPanel);
 			clone.transform.localScale = new Vector3 (1f, 1f, 1f);
 			Text[] txtspanel = clone.GetComponentsInChildren<Text> ();
@@ -114,7 +114,7 @@ public class ColocarTextoScript : MonoBehaviour
 	/// </summary>
 	private void buscarRespuesta(string pregunta){
 		string rpta = datos.cargarRespuesta (pregunta);
-		GameObject clone = Instantiate (respuestaPC) as GameObject;
+		GameObject clone = Instantiate (respuestaPC);
 		clone.transform.SetParent (messageParentPanel);
 		clone.transform.localScale = new Vector3 (1f, 1f, 1f);
 		Text[] txtspanel = clone.GetComponentsInChildren<Text> ();

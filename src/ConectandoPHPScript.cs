@@ -167,8 +167,7 @@ public class ConectandoPHPScript : MonoBehaviour
 			print( "Error downloading: " + download.error);
 			download.Dispose();
 		}else{
-			bool esNum = int.TryParse (download.text, out codigo);
-			if (esNum) {
+			if (int.TryParse (download.text, out codigo)) {
 				InsertarRespuestas (textoRespuesta, codigo);
 			} else {
 				// A reply that is not a number is no question code: the answer is not posted, and

@@ -84,7 +84,7 @@ public class ColocarTextoScript : MonoBehaviour
 			enviarPregunta.interactable = false;
 			GameObject clone = Instantiate (respuestaUsuario);
 			clone.transform.SetParent (messageParentPanel);
-			clone.transform.localScale = new Vector3 (1f, 1f, 1f);
+			clone.transform.localScale = Vector3.one;
 			Text[] txtspanel = clone.GetComponentsInChildren<Text> ();
 			foreach (Text rpta in txtspanel) rpta.text = (textoEscrito.text);
 			CambioIconosScript scriptF = clone.GetComponent<CambioIconosScript> ();
@@ -116,7 +116,7 @@ public class ColocarTextoScript : MonoBehaviour
 		string rpta = datos.cargarRespuesta (pregunta);
 		GameObject clone = Instantiate (respuestaPC);
 		clone.transform.SetParent (messageParentPanel);
-		clone.transform.localScale = new Vector3 (1f, 1f, 1f);
+		clone.transform.localScale = Vector3.one;
 		Text[] txtspanel = clone.GetComponentsInChildren<Text> ();
 		foreach (Text spanelText in txtspanel){
 			if (spanelText.name == "txtPCRespuesta") {
